@@ -104,9 +104,10 @@ public class OptionsMenu : MonoBehaviour {
         qualityText.text = graphicsArray[graphicsQuality];
 
         // Get fake toggle option for fullscreen
+        resolutionFullscreen = Screen.fullScreen;
         if (Screen.fullScreen)
         {
-            // Only the visible toggle is set; the stored fullscreen flag still starts false.
+            // The stored fullscreen flag starts from the screen too, so the toggle flips it.
             fullscreenToggle.isOn = true;
         }
         else
