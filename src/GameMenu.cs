@@ -133,8 +133,8 @@ public class GameMenu : MonoBehaviour {
         FileInfo[] nameFiles = info.GetFiles("*.map");
         foreach(FileInfo name in nameFiles)
         {
-            // FileInfo.ToString gives the name the caller passed, which may be a full path.
-            loadMapName.options.Add(new Dropdown.OptionData(name.ToString()));
+            // The file's name alone, as LoadMap adds the Maps folder to it.
+            loadMapName.options.Add(new Dropdown.OptionData(name.Name));
         }
     }
 
