@@ -18,12 +18,11 @@ public class Player
     readonly GameObject[] shapes;
     readonly Material[] materials;
     readonly AudioMixer mixer = new AudioMixer();
-    string shownScene;
+    bool loaded;
 
     static void Main(string[] args)
     {
         Player player = new Player(args.Length > 0 ? args[0] : ".");
-        Console.WriteLine("scene " + player.shownScene);
         string line;
         while (!Engine.quit && (line = Console.ReadLine()) != null)
         {
@@ -40,12 +39,21 @@ public class Player
         materials = materialNames.Select(name => new Material { name = name + "_material" }).ToArray();
         shapes = new[] { Block(), Bomb() };
         Engine.Load(0);
+        Console.WriteLine(Shown());
+    }
+
+    // A scene just loaded gets its first frame, so its scripts have started, and its name is printed
+    string Shown()
+    {
+        if (!loaded) return "";
+        loaded = false;
         Engine.Frame();
-        shownScene = Application.loadedLevelName;
+        return "scene " + Application.loadedLevelName;
     }
 
     void Build(string scene)
     {
+        loaded = true;
         if (scene == "menu_scene")
         {
             Script<MainMenu>().update = Make("update", null, typeof(Text));
@@ -155,10 +163,12 @@ public class Player
                     if (words.Length > 5) view.rotation = Quaternion.Euler(float.Parse(words[4]), float.Parse(words[5]), 0);
                     break;
                 case "hit":
+                    Engine.StartScripts();
                     Collision collision = new Collision { relativeVelocity = new Vector3(float.Parse(words[4]), 0, 0) };
                     foreach (GameObject obj in At(Cell(words))) obj.SendMessage("OnCollisionEnter", collision);
                     break;
                 case "touch":
+                    Engine.StartScripts();
                     foreach (GameObject obj in At(Cell(words))) obj.SendMessage("OnTriggerEnter");
                     break;
                 default: output = words[0].Contains('.') ? Member(words) : Button(words[0]); break;
@@ -169,13 +179,7 @@ public class Player
             output = e.Message;
         }
         for (int i = 0; i < frames && !Engine.quit; i++) Engine.Frame();
-        // A new scene gets its first frame, so its scripts have started
-        if (Application.loadedLevelName != shownScene)
-        {
-            Engine.Frame();
-            output += (output == "" ? "" : "\n") + "scene " + (shownScene = Application.loadedLevelName);
-        }
-        return output;
+        return string.Join("\n", new[] { output, Shown() }.Where(text => text != ""));
     }
 
     static Vector3 Cell(string[] words) => new Vector3(float.Parse(words[1]), float.Parse(words[2]), float.Parse(words[3]));

@@ -170,11 +170,7 @@ namespace UnityEngine
         public static void Frame()
         {
             List<IEnumerator> waiting = routines.ToList();
-            foreach (MonoBehaviour script in Scripts().Where(s => !s.started))
-            {
-                script.started = true;
-                if (Call(script, "Start") is IEnumerator routine) Run(routine);
-            }
+            StartScripts();
             foreach (MonoBehaviour script in Scripts()) if (script.started) Call(script, "Update");
             foreach (IEnumerator routine in waiting) Step(routine);
             GUI.drawn.Clear();
@@ -194,6 +190,16 @@ namespace UnityEngine
                 int index = pendingLevel;
                 pendingLevel = -1;
                 Load(index);
+            }
+        }
+
+        // Start once for each new script; the player calls it before it delivers a contact too
+        public static void StartScripts()
+        {
+            foreach (MonoBehaviour script in Scripts().Where(s => !s.started))
+            {
+                script.started = true;
+                if (Call(script, "Start") is IEnumerator routine) Run(routine);
             }
         }
 
