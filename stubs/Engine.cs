@@ -38,7 +38,6 @@ namespace UnityEngine
             Engine.scene.Add(this);
         }
 
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
             Component component = (Component)Activator.CreateInstance(type);
