@@ -104,10 +104,10 @@ public class OptionsMenu : MonoBehaviour {
         qualityText.text = graphicsArray[graphicsQuality];
 
         // Get fake toggle option for fullscreen
+        // The stored fullscreen flag starts from the screen too, so the toggle flips it.
         resolutionFullscreen = Screen.fullScreen;
         if (Screen.fullScreen)
         {
-            // The stored fullscreen flag starts from the screen too, so the toggle flips it.
             fullscreenToggle.isOn = true;
         }
         else
