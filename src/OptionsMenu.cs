@@ -63,7 +63,7 @@ public class OptionsMenu : MonoBehaviour {
 
         // Set basic resolutions
         resolutionsArray[0] = 1024;
-        resolutionsArray[1] = 628;
+        resolutionsArray[1] = 768;
         resolutionsArray[2] = 1152;
         resolutionsArray[3] = 864;
         resolutionsArray[4] = 1280;

@@ -86,7 +86,7 @@ public class JobTests : IDisposable
         Play();
         Run("goOptions");
         Assert.Equal("1920*1080", Run(Enumerable.Repeat("incResolution", 5).Append("resolutionText.text").ToArray()));
-        Assert.Equal("1024*628", Run(Enumerable.Repeat("decResolution", 8).Append("resolutionText.text").ToArray()));
+        Assert.Equal("1024*768", Run(Enumerable.Repeat("decResolution", 8).Append("resolutionText.text").ToArray()));
         Assert.Equal("Ultra", Run(Enumerable.Repeat("incQuality", 4).Append("qualityText.text").ToArray()));
         Assert.Equal("Lowest", Run(Enumerable.Repeat("decQuality", 7).Append("qualityText.text").ToArray()));
         Assert.Equal("10", Run("fpsLimit.text 5", "minFPS", "fpsLimit.text"));
