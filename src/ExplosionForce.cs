@@ -27,10 +27,9 @@ public class ExplosionForce : MonoBehaviour
             // Set them to spawn if they can
             for (int i = 0; i < bodies.Length; i++)
             {
-                if (bodies[i].CompareTag("block")){
-                    // Spawn already clears the flag, so the next line sets it back to true.
+                // A block that another explosion or a collision already spawned this frame is skipped.
+                if (bodies[i].CompareTag("block") && bodies[i].GetComponent<Fracture>().spawn){
                     bodies[i].GetComponent<Fracture>().Spawn();
-                    bodies[i].GetComponent<Fracture>().spawn = true;
                 }
             }
             // Waits one frame so the fracture pieces and removed joints exist before the force

@@ -238,6 +238,11 @@ public class JobTests : IDisposable
         Assert.Contains("block block (4, 1, 2) MeshRenderer,Collider,Rigidbody,FixedJoint,Fracture brick_material mass 10 velocity (0.92, 0.23, 0.46)", list);
         Assert.Contains("block block (10, 1, 2) MeshRenderer,Collider,Rigidbody,FixedJoint,Fracture brick_material mass 10 velocity (0, 0, 0)", list);
 
+        Play();
+        Run("goPlay", "click", "camera 0 1 -2", "key Tab", "click", "click");
+        Release();
+        Assert.Single(Run("touch 0 1 0", "frames 1", "list").Split('\n'), line => line.StartsWith("pieces(Clone)"));
+
         Play(Defaults.Replace(" 4 ", " 1 "));
         Run("goPlay", "click", "camera 0 1 -2", "key Tab", "click");
         Release();
