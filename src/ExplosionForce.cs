@@ -59,12 +59,12 @@ public class ExplosionForce : MonoBehaviour
 
         // Apply explosion force
         Collider[] cols = Physics.OverlapSphere(transform.position, explosionDistance);
-        // Rigidbodies are collected first; a body with several colliders is added, and pushed,
-        // once per collider.
+        // Rigidbodies are collected first, once each, so a body with several colliders is pushed
+        // once.
         List<Rigidbody> rigidbodies = new List<Rigidbody>();
         foreach (Collider col in cols)
         {
-            if (col.attachedRigidbody != null)
+            if (col.attachedRigidbody != null && !rigidbodies.Contains(col.attachedRigidbody))
             {
                 rigidbodies.Add(col.attachedRigidbody);
             }
