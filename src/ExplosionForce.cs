@@ -17,7 +17,7 @@ public class ExplosionForce : MonoBehaviour
     IEnumerator Start()
     {
 
-        player = GameObject.FindGameObjectWithTag(("MainCamera"));
+        player = GameObject.FindGameObjectWithTag("MainCamera");
         
         // If physx is enabled, set blocks in range to spawn physx clones
         if (player.GetComponent<Instantiation>().physicsQuality != 1)
