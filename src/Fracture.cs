@@ -47,7 +47,7 @@ public class Fracture : MonoBehaviour {
         // gone.
         if (physicsQuality != 1 && spawn == true) // If physx is enabled and block can spawn.
         {
-            Vector3 val = collision.relativeVelocity;
+            Vector3 relativeVelocity = collision.relativeVelocity;
 
             // Reading material gives the renderer's own copy, whose name ends in " (Instance)";
             // other materials never break on impact.
@@ -56,42 +56,42 @@ public class Fracture : MonoBehaviour {
                 case "brick_material (Instance)": // Brick
                     // Thresholds are relative impact speed; glass breaks above 1, metal only above
                     // 15.
-                    if (val.magnitude > 8f)
+                    if (relativeVelocity.magnitude > 8f)
                     {
                         Spawn();
                     }
                     break;
 
                 case "rock_material (Instance)": // Rock
-                    if (val.magnitude > 5f)
+                    if (relativeVelocity.magnitude > 5f)
                     {
                         Spawn();
                     }
                     break;
 
                 case "wood_material (Instance)": // Wood
-                    if (val.magnitude > 9f)
+                    if (relativeVelocity.magnitude > 9f)
                     {
                         Spawn();
                     }
                     break;
 
                 case "metal_material (Instance)": // Metal
-                    if (val.magnitude > 15f)
+                    if (relativeVelocity.magnitude > 15f)
                     {
                         Spawn();
                     }
                     break;
 
                 case "glass_material (Instance)": // Glass
-                    if (val.magnitude > 1f)
+                    if (relativeVelocity.magnitude > 1f)
                     {
                         Spawn();
                     }
                     break;
 
                 case "sand_material (Instance)": // Sand
-                    if (val.magnitude > 2f)
+                    if (relativeVelocity.magnitude > 2f)
                     {
                         Spawn();
                     }
@@ -111,8 +111,8 @@ public class Fracture : MonoBehaviour {
         Material objMaterial = gameObject.GetComponent<MeshRenderer>().material;
 
         // Get the object fracture
-        GameObject objInstance = fractures[Random.Range(0, fractures.Length)];
-        GameObject pieces = Instantiate(objInstance, transform.position, transform.rotation) as GameObject;
+        GameObject fracturePrefab = fractures[Random.Range(0, fractures.Length)];
+        GameObject pieces = Instantiate(fracturePrefab, transform.position, transform.rotation) as GameObject;
         // Rotated 90 degrees on x to line up the piece prefabs with the block.
         pieces.transform.Rotate(90.0f, 0.0f, 0.0f);
 
