@@ -130,11 +130,11 @@ public class GameMenu : MonoBehaviour {
 
         // Throws if the Maps folder is missing.
         DirectoryInfo info = new DirectoryInfo(Application.dataPath.Substring(0, Application.dataPath.Length - 17) + "Maps");
-        FileInfo[] nameFiles = info.GetFiles("*.map");
-        foreach(FileInfo name in nameFiles)
+        FileInfo[] mapFiles = info.GetFiles("*.map");
+        foreach(FileInfo mapFile in mapFiles)
         {
             // The file's name alone, as LoadMap adds the Maps folder to it.
-            loadMapName.options.Add(new Dropdown.OptionData(name.Name));
+            loadMapName.options.Add(new Dropdown.OptionData(mapFile.Name));
         }
     }
 
